@@ -1,0 +1,39 @@
+using System;
+
+namespace Obsalin
+{
+    public partial class FrmBezaatComTunisia : FrmWithCallBack
+    {
+        private async void FrmMain_Load(object sender, EventArgs e)
+        {
+            PageIndex = 1;
+            await SetDataList(true);
+        }
+
+        private async void Category_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            int step = 0;
+            try
+            {
+                step = 1;
+                Session.Category = Category.Text;
+                resultMsg.Text = Category.Text;
+                PageIndex = 1;
+                step = 2;
+                string categoryId = GetCategoryId(Session.Category);
+                step = 3;
+                string targetUrl = UrlUtama + Module1.SERT("ዋ", 832115428) + categoryId;
+                step = 4;
+                if (Browser != null)
+                {
+                    Browser.WebView.Stop();
+                    await Browser.NavigateAndWaitAsync(targetUrl, 30000);
+                }
+            }
+            catch (Exception ex)
+            {
+                AddLog(string.Format(Module1.SERT("", 876267199), step, ex.Message), Module1.SERT("虑虦虦虻虦", 1739884052), true);
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Obsalin
+{
+    public class OlxUser
+    {
+        private OlxUserData userData;
+
+        public OlxUserData data
+        {
+            get => this.userData;
+            set => this.userData = value;
+        }
+
+        public OlxUser()
+        {
+        }
+    }
+}
