@@ -47,6 +47,9 @@ namespace Obsalin
         public int JmlUpdate { get; set; } = 0;
         public int JmlIgnored { get; set; } = 0;
         public DateTime LastUpdate { get; set; }
+        public int ScrapeBy { get; set; }
+        public int SaveMode { get; set; }
+        public int SessionDbId { get; set; }
         /// <summary>
         /// This is the only constructor, and it re-assigns every property. Its values always
         /// replace the property initializers above, so a default changed only in an initializer has
