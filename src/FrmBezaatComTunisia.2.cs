@@ -4,7 +4,7 @@ using Google_get.ClassGlobal;
 using Microsoft.Web.WebView2.DevToolsProtocolExtension;
 using Newtonsoft.Json;
 using Obsalin.Classes;
-using Serenity.Services;
+using Obsalin.Hanlder;
 using Sunny.UI;
 using System;
 using System.Collections.Generic;
@@ -24,21 +24,21 @@ namespace Obsalin
         {
             Invoke(new Action(() =>
             {
-                var Image = WebBrowser.Image;
+                var Image = Browser.WebView.Image;
                 if (inSecond > 10)
                 {
                     UIMessageTip.Show(Module1.SERT("纾絊叙犲叙箬厠緂句梨齗﫹"), InfoType.Warning, 2000);
-                    WebBrowser.Source = new System.Uri(Module1.SERT(null), UriKind.Relative);
-                    WebBrowser.Source = new System.Uri(Module1.SERT("頕鿎颁震颜签签粻鿙鿙茮鿕\uf2bb颜震颁震"), UriKind.Relative);
+                    Browser.WebView.Source = new System.Uri(Module1.SERT(null), UriKind.Relative);
+                    Browser.WebView.Source = new System.Uri(Module1.SERT("頕鿎颁震颜签签粻鿙鿙茮鿕\uf2bb颜震颁震"), UriKind.Relative);
                     inSecond = 1;
                 }
 
                 for (var i = 0; i < inSecond; i++)
                 {
-                    if (Proses == false)
+                    if (Session.IsProcessing == false)
                         break;
 
-                    UIMessageTip.Show(Module1.SERT("夽橴跀藑挜嵑碵殬罸") + inSecond + Module1.SERT("罥蛣跕拼辞勺鲫徘甈胯榮") + Environment.NewLine + Counter, InfoType.Loading, 1000, true, true, UILocalize.UITipLoading, Image);
+                    UIMessageTip.Show(Module1.SERT("夽橴跀藑挜嵑碵殬罸") + inSecond + Module1.SERT("罥蛣跕拼辞勺鲫徘甈胯榮") + Environment.NewLine + ListResult.Count, InfoType.Loading, 1000, true, true, UILocalize.UITipLoading, Image);
                     Thread.Sleep(1000);
                     inSecond--;
                 }
@@ -86,7 +86,7 @@ namespace Obsalin
 
                 foreach (var Item in Items)
                 {
-                    if (Proses == false)
+                    if (Session.IsProcessing == false)
                     {
                         var Count = Export();
                         if (Count > 0 && IsAutoScrape == false)
@@ -105,7 +105,7 @@ namespace Obsalin
                     string FoundTime = DateTime.Now.ToString(Module1.SERT("DqC[αĭƪǛǀǛDqC[αĭƪ"));
                     string Price = Module1.SERT();
                     string Type = Module1.SERT();
-                    string Category = UIComboBox2.Text;
+                    string Category = this.Category.Text;
                     string SubCategory = Module1.SERT();
                     string Currency = Module1.SERT("謹諭諭");
                     string LastTime = Module1.SERT();
@@ -137,12 +137,12 @@ namespace Obsalin
 
             if (MyCode.CheckProses())
             {
-                var Btn = WebBrowser.CoreWebView2.DocumentNode.QuerySelector(Module1.SERT("`_ba^[PR^aWTMdJ`]a\\[W"));
+                var Btn = Browser.WebView.CoreWebView2.DocumentNode.QuerySelector(Module1.SERT("`_ba^[PR^aWTMdJ`]a\\[W"));
                 if (Btn != null)
                     Btn.ClickAsync();
                 else
                 {
-                    Proses = false;
+                    Session.IsProcessing = false;
                     AddLog(Module1.SERT("鴼鴽鵽鵡鴳䳀"), Module1.SERT("襢觥訃"));
                 }
 
@@ -191,7 +191,7 @@ namespace Obsalin
         [System.Diagnostics.DebuggerStepThrough]
         public async Task<List<HtmlElement>> GetList()
         {
-            return await WebBrowser.CoreWebView2.DocumentNode.QuerySelectorAllAsync(Module1.SERT(null));
+            return await Browser.WebView.CoreWebView2.DocumentNode.QuerySelectorAllAsync(Module1.SERT(null));
         }
 
         /// <summary>
@@ -200,18 +200,18 @@ namespace Obsalin
         [System.Diagnostics.DebuggerStepThrough]
         async public void GetDetail()
         {
-            while (!Link.Contains(Module1.SERT("ﶤ﵎ﴣﳭﴤﯩﳥ﷌ﵧﳦﳣ﵌ﴆ")))
-                Link = string.Join("&page=", Link.Split(Module1.SERT("牊")).Take(2).ToArray());
+            while (!Url.Contains(Module1.SERT("ﶤ﵎ﴣﳭﴤﯩﳥ﷌ﵧﳦﳣ﵌ﴆ")))
+                Url = string.Join("&page=", Url.Split(Module1.SERT("牊")).Take(2).ToArray());
 
-            var Data = await WebBrowser.CoreWebView2.DocumentNode.InnerTextAsync();
-            var Element = await WebBrowser.CoreWebView2.DocumentNode.QuerySelectorAsync(Module1.SERT("ℵ⍖⌹⍤⌹℺⍤₧⍎⌹⍺⍠Ⅰ₊⍳ₑ⍠⍇⌹⌭⍢ₑ"));
+            var Data = await Browser.WebView.CoreWebView2.DocumentNode.InnerTextAsync();
+            var Element = await Browser.WebView.CoreWebView2.DocumentNode.QuerySelectorAsync(Module1.SERT("ℵ⍖⌹⍤⌹℺⍤₧⍎⌹⍺⍠Ⅰ₊⍳ₑ⍠⍇⌹⌭⍢ₑ"));
 
             if (Element != null)
                 foreach (var Old in Module1.SERT("⍊℺⚆").Split(Module1.SERT("観")))
                     Data = Data.Replace(Old, Module1.SERT());
 
 
-            var Json = JsonConvert.DeserializeObject<CarObject>(await CallGeminiApi(UIComboBox2.Text, Data));
+            var Json = JsonConvert.DeserializeObject<CarObject>(await CallGeminiApi(Category.Text, Data));
 
             var TabDatas = Helpers.CsvStringToList(Json.TabDatas.Model);
             var detailItems = new CarObject.DetailItems()
@@ -238,7 +238,7 @@ namespace Obsalin
                 Phones = Json.Contacts.Phone,
                 Emails = Module1.SERT(),
                 Images = Json.Images,
-                DetailUrl = Link,
+                DetailUrl = Url,
 
                 Make = TabDatas.Count >= 1 ? TabDatas[0] : Module1.SERT(),
                 Version = TabDatas.Count >= 2 ? TabDatas[1] : Module1.SERT(),
@@ -250,7 +250,7 @@ namespace Obsalin
 
             for (var Try = 0; Try <= 5; Try++)
             {
-                if (Proses == false || AxDbSqlite == null || detailItems == null)
+                if (Session.IsProcessing == false || AxDbSqlite == null || detailItems == null)
                     break;
 
                 if (Try >= 2)

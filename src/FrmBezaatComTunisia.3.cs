@@ -7,7 +7,6 @@ using Microsoft.Web.WebView2.DevToolsProtocolExtension;
 using Microsoft.Web.WebView2.WinForms;
 using Newtonsoft.Json.Linq;
 using Obsalin.Hanlder;
-using Serenity.Services;
 using Sunny.UI;
 using System;
 using System.ComponentModel;

@@ -304,6 +304,12 @@ namespace Obsalin
 
 				private TaskAwaiter voidAwaiter;
 
+				void IAsyncStateMachine.MoveNext()
+				{
+					Owner.Owner.StartScrape();
+					Builder.SetResult();
+				}
+
 				[DebuggerHidden]
 				void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 				{

@@ -1,3 +1,4 @@
+using Sunny.UI;
 using System;
 
 namespace Obsalin
@@ -7,6 +8,8 @@ namespace Obsalin
         private async void FrmMain_Load(object sender, EventArgs e)
         {
             PageIndex = 1;
+            SetupBrowser();
+            InitDataAndBrowser();
             await SetDataList(true);
         }
 
@@ -16,6 +19,7 @@ namespace Obsalin
             try
             {
                 step = 1;
+                LblCategory.Text = string.Format("({0}/{1})", ((UIComboBox)sender).SelectedIndex + 1, ((UIComboBox)sender).Items.Count);
                 Session.Category = Category.Text;
                 resultMsg.Text = Category.Text;
                 PageIndex = 1;

@@ -4,9 +4,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using AngleSharp.Dom;
-using Obsalin.Dtos.Enums;
 using Sunny.UI;
 using WebView2.DevTools.Dom;
+using HtmlElement = WebView2.DevTools.Dom.HtmlElement;
 
 namespace Obsalin
 {

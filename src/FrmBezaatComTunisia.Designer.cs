@@ -21,6 +21,7 @@ namespace Obsalin
 			this.BtnContinue = new UIButton();
 			this.Category = new UIComboBox();
 			this.LblCategory = new UILabel();
+			this.resultMsg = new UILabel();
 			this.Waiting = new UIProgressIndicator();
 			this.BtnOtherOptions = new UIButton();
 			this.BtnActions = new UIButton();
@@ -92,6 +93,7 @@ namespace Obsalin
 			this.TabProcess.Controls.Add(this.BtnContinue);
 			this.TabProcess.Controls.Add(this.Category);
 			this.TabProcess.Controls.Add(this.LblCategory);
+			this.TabProcess.Controls.Add(this.resultMsg);
 			this.TabProcess.Controls.Add(this.Waiting);
 			this.TabProcess.Controls.Add(this.BtnOtherOptions);
 			this.TabProcess.Controls.Add(this.BtnActions);
@@ -267,6 +269,11 @@ namespace Obsalin
 			this.LblCategory.Text = Module1.SERT("°", 1189011356);
 			this.LblCategory.TextAlign = ContentAlignment.MiddleLeft;
 			this.LblCategory.ZoomScaleRect = new Rectangle(0, 0, 0, 0);
+			this.resultMsg.Location = new Point(492, 48);
+			this.resultMsg.Name = "resultMsg";
+			this.resultMsg.Size = new Size(440, 23);
+			this.resultMsg.Style = UIStyle.Colorful;
+			this.resultMsg.TextAlign = ContentAlignment.MiddleLeft;
 			this.Waiting.Font = new Font(Module1.SERT("湒漆渡潿潚濙滄潀潻", 730608959), 12f);
 			this.Waiting.ForeColor = Color.FromArgb(0, 190, 172);
 			this.Waiting.Location = new Point(382, 47);
