@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Obsalin.Tests
+{
+    // Runs the page on one UI thread with a message loop, and builds it as the example host does.
+    public static class Ui
+    {
+        static Control dispatcher;
+
+        static Ui()
+        {
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                dispatcher = new Control();
+                dispatcher.CreateControl();
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.Wait();
+        }
+
+        public static T Run<T>(Func<T> func) => (T)dispatcher.Invoke(func);
+
+        public static void Run(Action action) => dispatcher.Invoke(action);
+
+        public static void WaitFor(Func<bool> condition, int timeout = 20000)
+        {
+            var until = DateTime.Now.AddMilliseconds(timeout);
+            while (!Run(condition))
+            {
+                Assert.True(DateTime.Now < until, "timed out");
+                Thread.Sleep(50);
+            }
+        }
+
+        // A member of the page (or of what it holds) by name, public or not.
+        public static T Get<T>(this object owner, string name)
+        {
+            var type = owner.GetType();
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            var field = type.GetField(name, flags);
+            return (T)(field != null ? field.GetValue(owner) : type.GetProperty(name, flags).GetValue(owner));
+        }
+
+        public static void Call(this object owner, string name, params object[] args)
+        {
+            owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(owner, args);
+        }
+
+        // A fresh program folder with a sample site holding the given category page; the page opens on it.
+        public static FrmBezaatComTunisia OpenPage(string categoryHtml, Action<string> prepare = null)
+        {
+            App.PathRoot = Path.Combine(Path.GetTempPath(), "obsalin-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(App.PathRoot);
+            var site = Path.Combine(App.PathRoot, "category.html");
+            File.WriteAllText(site, categoryHtml);
+            prepare?.Invoke(App.PathRoot);
+            var page = Run(() =>
+            {
+                var p = Host.Program.CreatePage(new Uri(site).AbsoluteUri + "?c=");
+                p.Show();
+                return p;
+            });
+            WaitFor(() => Logs(page).Contains(Sunny.UI.BaseConfig<TranslationTexts>.Current.ReadyToStart));
+            return page;
+        }
+
+        public static string Logs(FrmBezaatComTunisia page) => string.Join("\n", page.Get<AxLog>("Log").Datas.ToList().Select(x => x.Message));
+
+        public static Form Dialog() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Controls.Find("BtnOK", true).Any());
+
+        public static void Close(FrmBezaatComTunisia page) => Run(() => { page.Stop(); page.Close(); });
+    }
+}
