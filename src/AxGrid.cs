@@ -7,7 +7,7 @@ namespace Obsalin
     // A read-only grid over a list that the page fills; setting AdaPerubahan ("there is a change") shows the list anew.
     public class AxGrid<T> : UserControl
     {
-        protected readonly DataGridView Grid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells };
+        protected readonly DataGridView Grid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill };
         List<T> datas = new List<T>();
 
         public AxGrid()

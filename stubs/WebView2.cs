@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Web.WebView2 (needs the Windows WebView2 runtime, can't run here) and WebView2.DevTools.Dom (not served): loads pages of this machine (file://, loopback http) and answers DOM calls from AngleSharp; runs no script.
+// Stand-in for Microsoft.Web.WebView2 (needs the Windows WebView2 runtime, can't run here) and WebView2.DevTools.Dom (not served): loads pages of this machine (file://, loopback http) and answers DOM calls from AngleSharp; scripts run on AngleSharp.Js.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -9,7 +9,9 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using AngleSharp;
 using AngleSharp.Dom;
+using AngleSharp.Js;
 using AngleSharp.Html.Parser;
 using Microsoft.Web.WebView2.Core;
 
@@ -73,7 +75,7 @@ namespace Microsoft.Web.WebView2.WinForms
                 error = ex.Message;
             }
             source = uri;
-            Document = new HtmlParser().ParseDocument(html);
+            Document = BrowsingContext.New(Configuration.Default.WithJs()).OpenAsync(r => r.Content(html).Address(uri)).Result;
             CoreWebView2?.Keep(uri, html);
             var text = error ?? Document.Body?.TextContent ?? "";
             view.Text = uri.AbsoluteUri + "\r\n" + Regex.Replace(text, "\r?\n", "\r\n");
@@ -126,7 +128,8 @@ namespace Microsoft.Web.WebView2.Core
 
         public Task<string> ExecuteScriptAsync(string script)
         {
-            return Task.FromResult("null");
+            var result = owner.Document.ExecuteScript(script)?.ToString();
+            return Task.FromResult(result == null ? "null" : "\"" + result.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
         }
 
         public Task ClearBrowsingDataAsync()

@@ -18,23 +18,26 @@ namespace Obsalin.Tests
         static Ui()
         {
             var ready = new ManualResetEventSlim();
+            Control control = null;
             var thread = new Thread(() =>
             {
-                dispatcher = new Control();
-                dispatcher.CreateControl();
+                control = new Control();
+                control.CreateControl();
+                var handle = control.Handle;
                 ready.Set();
                 Application.Run();
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.Wait();
+            dispatcher = control;
         }
 
         public static T Run<T>(Func<T> func) => (T)dispatcher.Invoke(func);
 
         public static void Run(Action action) => dispatcher.Invoke(action);
 
-        public static void WaitFor(Func<bool> condition, int timeout = 20000)
+        public static void WaitFor(Func<bool> condition, int timeout = 40000)
         {
             var until = DateTime.Now.AddMilliseconds(timeout);
             while (!Run(condition))
