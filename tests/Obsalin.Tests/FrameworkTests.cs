@@ -7,7 +7,7 @@ namespace Obsalin.Tests
         [Fact]
         public void LogKeepsLinesAndClearsThem()
         {
-            var log = new AxLog();
+            var log = Ui.Run(() => new AxLog());
             log.AddData("tool", "first", "Info", false);
             log.AddData("tool", "second", "Error", true);
             Assert.Equal(new[] { "first", "second" }, log.Datas.ConvertAll(x => x.Message));

@@ -1,4 +1,3 @@
-using Obsalin.Classes;
 using OfficeOpenXml;
 using Sunny.UI;
 using System;
@@ -35,14 +34,7 @@ namespace Obsalin.Tests
 
         static void SetText(FrmBezaatComTunisia page, string box, string text) => Ui.Run(() => { Control<UITextBox>(page, box).Text = text; });
 
-        static int Count(string table)
-        {
-            var connection = new AxDbSqlite().Open(null).Result;
-            var record = new AxDataRecord();
-            record.QueryAsync(connection, "SELECT * FROM \"" + table + "\"").Wait();
-            connection.Close();
-            return record.Count;
-        }
+        static int Count(string table) => Ui.Rows(table).Count;
 
         static void CheckAList(FrmBezaatComTunisia page) => Ui.Run(() =>
         {

@@ -1,4 +1,6 @@
+using Obsalin.Classes;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -10,7 +12,8 @@ using Xunit;
 
 namespace Obsalin.Tests
 {
-    // Runs the page on one UI thread with a message loop, and builds it as the example host does.
+    // Runs the page on one UI thread with a message loop, and builds it as the example host does. Every control is made
+    // on that thread: the first control made decides which thread the page's awaits come back to.
     public static class Ui
     {
         static Control dispatcher;
@@ -80,6 +83,16 @@ namespace Obsalin.Tests
         }
 
         public static string Logs(FrmBezaatComTunisia page) => string.Join("\n", page.Get<AxLog>("Log").Datas.ToList().Select(x => x.Message));
+
+        // The rows of a table of the program's SQLite file, read through the page's own record class.
+        public static List<Dictionary<string, object>> Rows(string table)
+        {
+            var connection = new AxDbSqlite().Open(null).Result;
+            var record = new AxDataRecord();
+            record.QueryAsync(connection, "SELECT * FROM \"" + table + "\"").Wait();
+            connection.Close();
+            return record.Rows;
+        }
 
         public static Form Dialog() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Controls.Find("BtnOK", true).Any());
 
