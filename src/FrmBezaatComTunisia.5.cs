@@ -19,7 +19,7 @@ namespace Obsalin
             try
             {
                 step = 1;
-                LblCategory.Text = string.Format("({0}/{1})", ((UIComboBox)sender).SelectedIndex + 1, ((UIComboBox)sender).Items.Count);
+                LblCategory.Text = Module1.SERT("") + string.Format("({0}/{1})", ((UIComboBox)sender).SelectedIndex + 1, ((UIComboBox)sender).Items.Count);
                 Session.Category = Category.Text;
                 resultMsg.Text = Category.Text;
                 PageIndex = 1;
