@@ -1,6 +1,5 @@
 using AngleSharp.Dom;
 using Gemini;
-using Google_get.ClassGlobal;
 using Mapster;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
