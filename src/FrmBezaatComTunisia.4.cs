@@ -36,7 +36,8 @@ namespace Obsalin
 							Owner.IsLastSessionNotCompleted = false;
 							string text2 = global::Module1.SERT("", 1768138395);
 							string sessionNotCompleted = BaseConfig<TranslationTexts>.Current.SessionNotCompleted;
-							string message = sessionNotCompleted.Replace(global::Module1.SERT("", 834834831), Owner.ToolName);
+							string text4 = global::Module1.SERT("", 834834831);
+							string message = text4.Length == 0 ? sessionNotCompleted : sessionNotCompleted.Replace(text4, Owner.ToolName);
 							isCompleted = ((UIPage)Owner).ShowAskDialog(text2, message, UIStyle.Orange, true);
 							int nextState;
 							if (isCompleted)

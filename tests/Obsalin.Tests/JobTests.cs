@@ -3,6 +3,7 @@ using Sunny.UI;
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -53,6 +54,7 @@ namespace Obsalin.Tests
                 Assert.StartsWith(page.UrlUtama, Browser(page).WebView.Source.ToString());
                 Assert.Same(Control<UISplitContainer>(page, "MainContainer").Panel1, Browser(page).WebView.Parent);
                 Assert.True(Control<UIButton>(page, "BtnProses").Enabled);
+                Assert.Contains(Texts.ReadyToStart, Ui.Logs(page));
             });
             Ui.Close(page);
         }
@@ -228,18 +230,31 @@ namespace Obsalin.Tests
         }
 
         [Fact]
-        public void AnUnfinishedSessionComesBackWithItsResultsAndLogs()
+        public void AnUnfinishedSessionAsksAndOkResumesItWhileCancelStartsAfresh()
         {
-            var page = Ui.OpenPage(Listings, root =>
+            foreach (var ok in new[] { true, false })
             {
-                var session = new AppSessionDb { Code = "", AccountId = "1001", ResultJSON = "[{\"Id\":\"9\",\"Phone\":\"+216 1\"}]", Logs = [new Log { Message = "earlier line" }] };
-                DbHelper.Save(RepositorySession.Fields, session);
-            });
-            Assert.Equal("9", page.Get<AxScrape>("Result").Datas.Single().Id);
-            Assert.Contains("earlier line", Ui.Logs(page));
-            Ui.WaitFor(() => !page.Get<bool>("IsLastSessionNotCompleted"));
-            Assert.False(Ui.Run(() => Control<UIButton>(page, "BtnContinue").Visible));
-            Ui.Close(page);
+                var answer = Task.Run(() =>
+                {
+                    Ui.WaitFor(() => Ui.Dialog() != null);
+                    Ui.Run(() => ((Button)Ui.Dialog().Controls.Find(ok ? "BtnOK" : "BtnCancel", true)[0]).PerformClick());
+                });
+                var page = Ui.OpenPage(Listings, root =>
+                {
+                    var session = new AppSessionDb { Code = "", AccountId = "1001", ResultJSON = "[{\"Id\":\"9\",\"Phone\":\"+216 1\"}]", Logs = [new Log { Message = "earlier line" }] };
+                    DbHelper.Save(RepositorySession.Fields, session);
+                });
+                answer.Wait();
+                Ui.WaitFor(() => page.Get<System.Timers.Timer>("timerSaveSetting").Enabled);
+                Ui.Run(() =>
+                {
+                    Assert.Equal(ok, Control<UIButton>(page, "BtnContinue").Visible);
+                    Assert.Equal(ok ? "9" : "", string.Join(",", page.Get<AxScrape>("Result").Datas.Select(x => x.Id)));
+                    Assert.Equal(ok, Ui.Logs(page).Contains("earlier line"));
+                    Assert.Equal(ok, page.Text.Contains("1001"));
+                });
+                Ui.Close(page);
+            }
         }
 
         [Fact]

@@ -64,7 +64,8 @@ namespace Obsalin.Tests
             owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(owner, args);
         }
 
-        // A fresh program folder with a sample site holding the given category page; the page opens on it.
+        // A fresh program folder with a sample site holding the given category page; the page opens on it and is ready
+        // once its wait state has enabled its buttons (before it asks about an unfinished session).
         public static FrmBezaatComTunisia OpenPage(string categoryHtml, Action<string> prepare = null)
         {
             App.PathRoot = Path.Combine(Path.GetTempPath(), "obsalin-tests", Guid.NewGuid().ToString("N"));
@@ -78,7 +79,7 @@ namespace Obsalin.Tests
                 p.Show();
                 return p;
             });
-            WaitFor(() => Logs(page).Contains(Sunny.UI.BaseConfig<TranslationTexts>.Current.ReadyToStart));
+            WaitFor(() => page.Get<Sunny.UI.UIButton>("BtnActions").Enabled);
             return page;
         }
 
