@@ -117,6 +117,7 @@ namespace Obsalin.Tests
             SetText(page, "LimitResults", "50");
             Ui.Run(() => Control<UIButton>(page, "BtnProses").PerformClick());
             Ui.WaitFor(() => Count("朞暣暡晵晴暶晢暣") == 3);
+            Assert.True(page.Get<System.Timers.Timer>("timerSaveSetting").Enabled);
             Ui.Run(() => Control<UIButton>(page, "BtnProses").PerformClick());
             Ui.WaitFor(() => !Session(page).IsProcessing && Ui.Logs(page).Contains(Texts.StopByUser));
             Ui.Close(page);
