@@ -231,7 +231,7 @@ namespace Obsalin.Tests
         }
 
         [Fact]
-        public void AnUnfinishedSessionAsksAndOkResumesItWhileCancelStartsAfresh()
+        public async Task AnUnfinishedSessionAsksAndOkResumesItWhileCancelStartsAfresh()
         {
             foreach (var ok in new[] { true, false })
             {
@@ -245,7 +245,7 @@ namespace Obsalin.Tests
                     var session = new AppSessionDb { Code = "", AccountId = "1001", ResultJSON = "[{\"Id\":\"9\",\"Phone\":\"+216 1\"}]", Logs = [new Log { Message = "earlier line" }] };
                     DbHelper.Save(RepositorySession.Fields, session);
                 });
-                answer.Wait();
+                await answer;
                 Ui.WaitFor(() => page.Get<System.Timers.Timer>("timerSaveSetting").Enabled);
                 Ui.Run(() =>
                 {
