@@ -38,7 +38,7 @@ namespace Obsalin
             if (last != null && !last.IsCompleted)
             {
                 last.Adapt(Session);
-                Session.SetData(JsonConvert.DeserializeObject<List<Lead>>(last.ResultJSON ?? "") ?? [], last.Logs ?? []);
+                Session.SetData((last.ResultJSON == Module1.SERT("曊曙曚而曝曙曎曒曘曝曗曊曙曚") ? null : JsonConvert.DeserializeObject<List<Lead>>(last.ResultJSON ?? "")) ?? [], last.Logs ?? []);
                 SessionDb = last;
                 Url = last.Link;
                 IsLastSessionNotCompleted = true;

@@ -233,7 +233,9 @@ namespace Obsalin.Tests
         [Fact]
         public async Task AnUnfinishedSessionAsksAndOkResumesItWhileCancelStartsAfresh()
         {
-            foreach (var ok in new[] { true, false })
+            // The third session's rows were too many to keep: it is saved with the page's marker text in their place.
+            const string rows = "[{\"Id\":\"9\",\"Phone\":\"+216 1\"}]";
+            foreach (var (ok, json) in new[] { (true, rows), (false, rows), (true, Module1.SERT("曊曙曚而曝曙曎曒曘曝曗曊曙曚")) })
             {
                 var answer = Task.Run(() =>
                 {
@@ -242,7 +244,7 @@ namespace Obsalin.Tests
                 });
                 var page = Ui.OpenPage(Listings, root =>
                 {
-                    var session = new AppSessionDb { Code = "", AccountId = "1001", ResultJSON = "[{\"Id\":\"9\",\"Phone\":\"+216 1\"}]", Logs = [new Log { Message = "earlier line" }] };
+                    var session = new AppSessionDb { Code = "", AccountId = "1001", ResultJSON = json, Logs = [new Log { Message = "earlier line" }] };
                     DbHelper.Save(RepositorySession.Fields, session);
                 });
                 await answer;
@@ -250,7 +252,7 @@ namespace Obsalin.Tests
                 Ui.Run(() =>
                 {
                     Assert.Equal(ok, Control<UIButton>(page, "BtnContinue").Visible);
-                    Assert.Equal(ok ? "9" : "", string.Join(",", page.Get<AxScrape>("Result").Datas.Select(x => x.Id)));
+                    Assert.Equal(ok && json == rows ? "9" : "", string.Join(",", page.Get<AxScrape>("Result").Datas.Select(x => x.Id)));
                     Assert.Equal(ok, Ui.Logs(page).Contains("earlier line"));
                     Assert.Equal(ok, page.Text.Contains("1001"));
                 });
