@@ -33,11 +33,14 @@ namespace Obsalin
 
         public string ExportData(string name)
         {
-            var file = new FileInfo(Path.Combine(App.PathRoot, "Exports", name + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xlsx"));
+            var file = new FileInfo(Path.Combine(App.PathRoot, "Exports", name + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".xlsx"));
             file.Directory.Create();
             using (var package = new ExcelPackage(file))
             {
-                package.Workbook.Worksheets.Add(name).Cells[1, 1].LoadFromCollection(Datas, true);
+                var sheet = package.Workbook.Worksheets.Add(name);
+                sheet.Cells[1, 1].LoadFromCollection(Datas, true);
+                foreach (var cell in sheet.Cells.Where(c => c.Value is DateTime))
+                    cell.Style.Numberformat.Format = "yyyy-mm-dd hh:mm:ss";
                 package.Save();
             }
             UIMessageTip.ShowOk(BaseConfig<TranslationTexts>.Current.Exported + " " + file.FullName, 3000);

@@ -181,15 +181,18 @@ namespace Obsalin.Tests
         public void ExportWritesTheResultRowsToAnExcelFile()
         {
             var page = Ui.OpenPage(Listings);
-            Ui.Run(() => { page.Get<AxScrape>("Result").Datas = [new Lead { Id = "2001", Name = "Auto Sfax-2001", Phone = "+216 20 111 222" }]; });
-            Click(page, "BtnExportToExcel_Click");
-            var file = Directory.GetFiles(Path.Combine(App.PathRoot, "Exports"), "*.xlsx").Single();
-            using (var package = new ExcelPackage(new FileInfo(file)))
+            Ui.Run(() => { page.Get<AxScrape>("Result").Datas = [new Lead { Id = "2001", Name = "Auto Sfax-2001", Phone = "+216 20 111 222", DateCreated = new DateTime(2026, 12, 14, 9, 30, 0) }]; });
+            for (var i = 0; i < 3; i++)
+                Click(page, "BtnExportToExcel_Click");
+            var files = Directory.GetFiles(Path.Combine(App.PathRoot, "Exports"), "*.xlsx");
+            Assert.Equal(3, files.Length);
+            using (var package = new ExcelPackage(new FileInfo(files[0])))
             {
                 var sheet = package.Workbook.Worksheets[1];
                 Assert.Equal("Name", sheet.Cells[1, 3].Text);
                 Assert.Equal("Auto Sfax-2001", sheet.Cells[2, 3].Text);
                 Assert.Equal("+216 20 111 222", sheet.Cells[2, 4].Text);
+                Assert.Equal("2026-12-14 09:30:00", sheet.Cells[2, 9].Text);
             }
             Ui.Close(page);
         }
