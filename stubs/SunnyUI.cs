@@ -1,7 +1,6 @@
 // Stand-in for the Sunny.UI library (not served by any registry here): pages, dialogs, tips, config and helpers on plain Windows Forms.
 using System;
 using System.Drawing;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace Sunny.UI
@@ -136,7 +135,7 @@ namespace Sunny.UI
 
     public static class UIExtensions
     {
-        public static bool IsNumber(this string s) => s != null && Regex.IsMatch(s, @"^[+-]?[0-9]+(\.[0-9]+)?$");
+        public static bool IsNumber(this string s) => int.TryParse(s, out _);
 
         public static bool IsNullOrEmpty(this string s) => string.IsNullOrEmpty(s);
 

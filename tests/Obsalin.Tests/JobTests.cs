@@ -81,6 +81,8 @@ namespace Obsalin.Tests
             Assert.Equal(2, Session(page).TargetLimit);
             SetText(page, "LimitResults", "");
             Assert.Equal(2, Session(page).TargetLimit);
+            SetText(page, "LimitResults", "1.5");
+            Assert.Equal(2, Session(page).TargetLimit);
             Ui.Run(() => { Control<UICheckBox>(page, "IsDebug").Checked = true; Control<UICheckBox>(page, "IsLoadImages").Checked = true; });
             Assert.True(Session(page).IsDebug && Browser(page).Cfg.IsDebug && Browser(page).Cfg.IsAllowImages);
 
