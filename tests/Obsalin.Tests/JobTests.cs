@@ -121,7 +121,8 @@ namespace Obsalin.Tests
             Ui.WaitFor(() => Count("朞暣暡晵晴暶晢暣") == 3);
             Assert.True(page.Get<System.Timers.Timer>("timerSaveSetting").Enabled);
             Ui.Run(() => Control<UIButton>(page, "BtnProses").PerformClick());
-            Ui.WaitFor(() => !Session(page).IsProcessing && Ui.Logs(page).Contains(Texts.StopByUser));
+            // The run ends, and saves its session, once its loop has seen the stop: only then is the page closed.
+            Ui.WaitFor(() => !Session(page).IsProcessing && Ui.Logs(page).Contains(Texts.StopByUser) && Ui.Logs(page).Contains(Texts.ResultFinish));
             Ui.Close(page);
         }
 
