@@ -127,6 +127,7 @@ namespace Obsalin
             catch (Exception ex)
             {
                 AddLog(string.Format("SaveSetting({0}): {1}", step, ex.Message), global::Module1.SERT("⡺⡍⡍⡐⡍", 495921215), true);
+                BtnProses.Enabled = true;
             }
         }
     }

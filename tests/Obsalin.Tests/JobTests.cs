@@ -157,6 +157,7 @@ namespace Obsalin.Tests
             Ui.Run(page.SaveSetting);
             Assert.Contains("SaveSetting(3)", Ui.Logs(page));
             Assert.False(Session(page).IsProcessing);
+            Assert.True(Ui.Run(() => Control<UIButton>(page, "BtnProses").Enabled));
 
             SetText(page, "LimitResults", "4");
             Ui.Run(page.SaveSetting);
