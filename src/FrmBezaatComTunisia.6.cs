@@ -71,8 +71,12 @@ namespace Obsalin
                         if (divlable != null && divlable.Length > 0)
                         {
                             name = await divlable[0].GetAttributeAsync("title");
+                        }
 
-                            phone = await divlable[0].GetInnerTextAsync();
+                        var phonelink = await item.XPathAsync(".//a[contains(@href,'tel:')]");
+                        if (phonelink != null && phonelink.Length > 0)
+                        {
+                            phone = (await phonelink[0].GetAttributeAsync("href")).Replace("tel:", "");
                         }
                     }
 

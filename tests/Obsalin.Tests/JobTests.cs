@@ -14,12 +14,12 @@ namespace Obsalin.Tests
     {
         const string Listings = @"<html><body>
 <a href='next.html'>씓앨씍씛씍씀쌊앮앮씏애씆씍씛</a>
-<aze><div class='store-title' title='Auto Sfax-2001'>+216 20 111 222</div></aze>
-<aze><div class='store-title' title='Garage-2002'>+216 22 333 444</div></aze>
-<aze><div class='store-title' title='Auto Sfax again-2001'>+216 20 999 999</div></aze>
-<aze><div class='store-title' title='No phone-2004'></div></aze>
-<aze><div class='store-title' title='Sousse Motors-2003'>+216 98 555 666</div></aze>
-<aze><div class='store-title' title='Sfax Center-2006'>+216 20 111 222</div></aze>
+<aze><div class='store-title' title='Auto Sfax-2001'>Auto Sfax</div><a href='tel:+21620111222'>+216 20 111 222</a></aze>
+<aze><div class='store-title' title='Garage-2002'>Garage</div><a href='tel:+21622333444'>+216 22 333 444</a></aze>
+<aze><div class='store-title' title='Auto Sfax again-2001'>Auto Sfax again</div><a href='tel:+21620999999'>+216 20 999 999</a></aze>
+<aze><div class='store-title' title='No phone-2004'>No phone</div></aze>
+<aze><div class='store-title' title='Sousse Motors-2003'>Sousse Motors</div><a href='tel:+21698555666'>+216 98 555 666</a></aze>
+<aze><div class='store-title' title='Sfax Center-2006'>Sfax Center</div><a href='tel:+21620111222'>+216 20 111 222</a></aze>
 <div id='conversation-members'><span class='ancestor-name'><a href='profile/garage-ben-arous'>Garage</a></span></div>
 </body></html>";
 
@@ -102,7 +102,7 @@ namespace Obsalin.Tests
 
             var leads = page.Get<AxScrape>("Result").Datas;
             Assert.Equal(new[] { "2001", "2002", "2003" }, leads.Select(x => x.Id));
-            Assert.Equal(new[] { "Auto Sfax-2001", "+216 20 111 222" }, new[] { leads[0].Name, leads[0].Phone });
+            Assert.Equal(new[] { "Auto Sfax-2001", "+21620111222" }, new[] { leads[0].Name, leads[0].Phone });
             Assert.Equal(Texts.Start, Ui.Run(() => Control<UIButton>(page, "BtnProses").Text));
             Assert.True(Ui.Run(() => Control<UIButton>(page, "BtnExportToExcel").Visible));
             var saved = DbHelper.LastSession(page.ToolCode, "1001");
