@@ -263,8 +263,8 @@ namespace Sunny.UI
         {
             get
             {
-                var t = new[] { tree.SelectedNode }.Concat(AllNodes()).FirstOrDefault(n => n != null && n.Checked && int.TryParse(n.Name, out _));
-                return t == null ? null : (object)int.Parse(t.Name);
+                var t = new[] { tree.SelectedNode }.Concat(AllNodes()).FirstOrDefault(n => n != null && n.Checked && !string.IsNullOrEmpty(n.Name));
+                return t?.Name;
             }
         }
 
