@@ -33,13 +33,13 @@ namespace Obsalin
                     inSecond = 1;
                 }
 
-                for (var i = 0; i < inSecond; i++)
+                while (inSecond > 0)
                 {
                     if (Session.IsProcessing == false)
                         break;
 
                     UIMessageTip.Show(Module1.SERT("夽橴跀藑挜嵑碵殬罸") + inSecond + Module1.SERT("罥蛣跕拼辞勺鲫徘甈胯榮") + Environment.NewLine + ListResult.Count, InfoType.Loading, 1000, true, true, UILocalize.UITipLoading, Image);
-                    Thread.Sleep(1000);
+                    Sleep(1000);
                     inSecond--;
                 }
             }));

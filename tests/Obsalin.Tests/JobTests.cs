@@ -295,15 +295,24 @@ namespace Obsalin.Tests
                 page.ResetCount();
                 Assert.Equal(0, page.CountNewMessage);
 
-                Session(page).IsProcessing = true;
-                page.ShowWaiting(1);
-                Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "TipForm");
-
                 Control<UILabel>(page, "LblCategory").Text = "x";
                 page.TranslateForm();
                 Assert.Equal(Texts.Category, Control<UILabel>(page, "LblCategory").Text);
                 Assert.Equal(Texts.Logs, Control<TabPage>(page, "TabLogs").Text);
+            });
 
+            // The wait shows its tips and counts down every second asked for, and the page answers meanwhile.
+            TimeSpan? waited = null;
+            var started = DateTime.Now;
+            Session(page).IsProcessing = true;
+            Ui.Run(() => page.BeginInvoke(new Action(() => { page.ShowWaiting(3); waited = DateTime.Now - started; })));
+            Ui.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "TipForm"));
+            Assert.Null(waited);
+            Ui.WaitFor(() => waited != null);
+            Assert.True(waited >= TimeSpan.FromSeconds(2.9), waited.ToString());
+
+            Ui.Run(() =>
+            {
                 page.Stop();
                 Assert.False(Session(page).IsProcessing);
                 Assert.True(Browser(page).WebView.IsDisposed);
