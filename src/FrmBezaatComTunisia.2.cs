@@ -286,6 +286,8 @@ namespace Obsalin
 
                     await Conn.CloseAsync();
                 }
+                else
+                    continue;
 
                 GC.Collect();
                 Sleep(new Random().Next(1000, 2000), Module1.SERT("鉧"));

@@ -504,6 +504,7 @@ namespace Obsalin
 				{
 					State = -2;
 					previousFilter = null;
+					settingsForm?.Dispose();
 					settingsForm = null;
 					Builder.SetException(exception);
 					return;

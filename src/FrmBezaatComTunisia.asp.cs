@@ -118,7 +118,7 @@ namespace Obsalin
                 step = 5;
                 timerSaveSetting.Enabled = true;
                 timerSaveToDb.Enabled = true;
-                Session.LastUpdate = DateTime.Now;
+                Session.LastUpdate = DateTime.UtcNow;
                 SaveSession(false);
 
                 step = 6;
