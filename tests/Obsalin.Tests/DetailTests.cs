@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Obsalin.Tests
 {
-    // The list and detail flow of FrmBezaatComTunisia.2.cs, each from its start on a sample page; the hidden
+    // The list and detail flow of FrmBezaatComTunisia.Browsing.cs, each from its start on a sample page; the hidden
     // selectors and SQL lead where they lead.
     public class DetailTests
     {
