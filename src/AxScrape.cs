@@ -24,7 +24,7 @@ namespace Obsalin
 
         public List<Lead> List => Datas;
 
-        public List<Dictionary<string, object>> ParseDocList => Datas.Select(x => JObject.FromObject(x).ToObject<Dictionary<string, object>>()).ToList();
+        public List<Dictionary<string, object>> Rows => Datas.Select(x => JObject.FromObject(x).ToObject<Dictionary<string, object>>()).ToList();
 
         public override void Translate()
         {

@@ -14,7 +14,6 @@ namespace Obsalin
     {
         public string Table { get; }
         public string Key { get; }
-        public string PacketAYanıt => Key;
 
         public DbFields(string table, string key)
         {

@@ -10,7 +10,7 @@ namespace Obsalin
             return "//*[text()=\"" + text + "\"]";
         }
 
-        public static string JsonNodeFieldAucun(this string json, string field)
+        public static string JsonNodeField(this string json, string field)
         {
             try
             {

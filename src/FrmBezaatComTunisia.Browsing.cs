@@ -98,7 +98,7 @@ namespace Obsalin
                         break;
                     }
 
-                    i++;
+                    ItemCount++;
 
                     string DetailUrl = Item.QuerySelector(Module1.SERT("slsb-v-z-~II+;5=>")).GetAttribute(Module1.SERT("</A&<?.")).SERT();
                     string Title = Item.QuerySelector(Module1.SERT("@ACB9ACB9=(>>==&13;=)")).TextContent.SERT();

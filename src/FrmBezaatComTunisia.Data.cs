@@ -18,15 +18,15 @@ namespace Obsalin
     {
         AppSessionDb SessionDb;
         string Url = "";
-        string EncryptedId;
+        string OuterHtml;
         string EncryptedOwnerId;
-        IDocument xmlDoc;
-        IHtmlCollection<IElement> QuerySelector;
+        IDocument HtmlDoc;
+        IHtmlCollection<IElement> Elements;
         UILabel resultMsg;
 
         readonly List<Car4salesItems> ListResult = new List<Car4salesItems>();
         readonly AxDbSqlite AxDbSqlite = new AxDbSqlite();
-        int i;
+        int ItemCount;
         bool IsAutoScrape;
 
         private void SetAccount(Account account, object frmMenu)
@@ -126,7 +126,7 @@ namespace Obsalin
             public AsyncTaskMethodBuilder Builder;
             public FrmBezaatComTunisia Owner;
             private TaskAwaiter<bool> awaiter;
-            private bool isCompleted;
+            private bool continueLastSession;
         }
 
         private sealed partial class AddListClickState

@@ -59,24 +59,24 @@ namespace Obsalin
                     var name = "";
                     var phone = "";
                     var html = LstStr[index];
-                    var documentIn = Parser.ParseDocument(html);
+                    var document = Parser.ParseDocument(html);
                     index = index + 1;
 
                     step = 7;
-                    var divelement = documentIn.GetElementsByTagName("div");
-                    if (divelement.Length > 0)
+                    var divs = document.GetElementsByTagName("div");
+                    if (divs.Length > 0)
                     {
                         step = 8;
-                        var divlable = await item.XPathAsync(".//div[@class='store-title']");
-                        if (divlable != null && divlable.Length > 0)
+                        var storeTitles = await item.XPathAsync(".//div[@class='store-title']");
+                        if (storeTitles != null && storeTitles.Length > 0)
                         {
-                            name = await divlable[0].GetAttributeAsync("title");
+                            name = await storeTitles[0].GetAttributeAsync("title");
                         }
 
-                        var phonelink = await item.XPathAsync(".//a[contains(@href,'tel:')]");
-                        if (phonelink != null && phonelink.Length > 0)
+                        var phoneLinks = await item.XPathAsync(".//a[contains(@href,'tel:')]");
+                        if (phoneLinks != null && phoneLinks.Length > 0)
                         {
-                            phone = (await phonelink[0].GetAttributeAsync("href")).Replace("tel:", "");
+                            phone = (await phoneLinks[0].GetAttributeAsync("href")).Replace("tel:", "");
                         }
                     }
 

@@ -16,13 +16,13 @@ namespace Obsalin
 			{
 				try
 				{
-					TaskAwaiter<bool> @as;
+					TaskAwaiter<bool> taskAwaiter;
 					if (State == 0 || State == 1)
 					{
-						@as = awaiter;
+						taskAwaiter = awaiter;
 						awaiter = default(TaskAwaiter<bool>);
 						State = -1;
-						@as.GetResult();
+						taskAwaiter.GetResult();
 					}
 					else
 					{
@@ -36,11 +36,11 @@ namespace Obsalin
 							Owner.IsLastSessionNotCompleted = false;
 							string text2 = global::Module1.SERT("", 1768138395);
 							string sessionNotCompleted = BaseConfig<TranslationTexts>.Current.SessionNotCompleted;
-							string text4 = global::Module1.SERT("", 834834831);
-							string message = text4.Length == 0 ? sessionNotCompleted : sessionNotCompleted.Replace(text4, Owner.ToolName);
-							isCompleted = ((UIPage)Owner).ShowAskDialog(text2, message, UIStyle.Orange, true);
+							string placeholder = global::Module1.SERT("", 834834831);
+							string message = placeholder.Length == 0 ? sessionNotCompleted : sessionNotCompleted.Replace(placeholder, Owner.ToolName);
+							continueLastSession = ((UIPage)Owner).ShowAskDialog(text2, message, UIStyle.Orange, true);
 							int nextState;
-							if (isCompleted)
+							if (continueLastSession)
 							{
 								Owner.BtnContinue.Visible = true;
 								Owner.Log.Datas = Owner.Session.Logs;
@@ -82,16 +82,16 @@ namespace Obsalin
 								Owner.timerSaveSetting.Enabled = true;
 								nextState = 1;
 							}
-							@as = Owner.Browser.InitDriver("").GetAwaiter();
-							if (!@as.IsCompleted)
+							taskAwaiter = Owner.Browser.InitDriver("").GetAwaiter();
+							if (!taskAwaiter.IsCompleted)
 							{
 								State = nextState;
-								awaiter = @as;
-								AsyncWaitState by = this;
-								Builder.AwaitUnsafeOnCompleted(ref @as, ref by);
+								awaiter = taskAwaiter;
+								AsyncWaitState stateMachine = this;
+								Builder.AwaitUnsafeOnCompleted(ref taskAwaiter, ref stateMachine);
 								return;
 							}
-							@as.GetResult();
+							taskAwaiter.GetResult();
 						}
 					}
 				}
@@ -188,7 +188,7 @@ namespace Obsalin
 				return progres == 0;
 			}
 
-			internal bool IsUncontactedWithoutPhone(Lead x)
+			internal bool IsUncontactedWithPhone(Lead x)
 			{
 				if (x.Progres == 0)
 				{

@@ -52,7 +52,7 @@ namespace Obsalin
                 Browser.InitFilterUrl(filterUrls, CoreWebView2WebResourceContext.All);
             }
         }
-        private void ApplyRunningUiState()
+        private void ApplyStoppedUiState()
         {
             Session.IsStopScroll = true;
             Session.IsProcessing = false;

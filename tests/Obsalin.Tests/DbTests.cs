@@ -100,14 +100,14 @@ namespace Obsalin.Tests
 
         private static void Merge(DbCommand cmd, params Dictionary<string, object>[] rows)
         {
-            DbHelper.MergeInto(cmd, RepositoryProfile.Fields, rows.ToList(), RepositoryProfile.Fields.PacketAYanıt, (old, f, row) => true);
+            DbHelper.MergeInto(cmd, RepositoryProfile.Fields, rows.ToList(), RepositoryProfile.Fields.Key, (old, f, row) => true);
         }
 
         private static List<object> Existing(DbCommand cmd, params string[] ids)
         {
             var phones = new List<object>();
             var rows = ids.Select(id => new Dictionary<string, object> { ["Id"] = id });
-            DbHelper.MergeInto(cmd, RepositoryProfile.Fields, rows, RepositoryProfile.Fields.PacketAYanıt, (old, f, row) =>
+            DbHelper.MergeInto(cmd, RepositoryProfile.Fields, rows, RepositoryProfile.Fields.Key, (old, f, row) =>
             {
                 phones.Add(old?["Phone"]);
                 return false;

@@ -30,11 +30,11 @@ namespace Obsalin.Tests
         }
 
         [Fact]
-        public void JsonNodeFieldAucunReadsAFieldOrNothing()
+        public void JsonNodeFieldReadsAFieldOrNothing()
         {
-            Assert.Equal("42", "{\"id\":42,\"name\":\"x\"}".JsonNodeFieldAucun("id"));
-            Assert.Equal("", "{\"id\":42}".JsonNodeFieldAucun("owner"));
-            Assert.Equal("", "not json".JsonNodeFieldAucun("id"));
+            Assert.Equal("42", "{\"id\":42,\"name\":\"x\"}".JsonNodeField("id"));
+            Assert.Equal("", "{\"id\":42}".JsonNodeField("owner"));
+            Assert.Equal("", "not json".JsonNodeField("id"));
         }
     }
 }
