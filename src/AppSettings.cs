@@ -102,10 +102,8 @@ namespace Obsalin
         {
             this.Username = "";
             this.Password = "";
-            string encodedPhoneFormat = "";
-            this.PhoneFormat = Module1.SERT(encodedPhoneFormat, 1725907971);
-            string encodedFilterPhoneInitial = "\u0E6B";
-            this.FilterPhoneInitial = Module1.SERT(encodedFilterPhoneInitial, 225971806);
+            this.PhoneFormat = Module1.SERT("", 1725907971);
+            this.FilterPhoneInitial = Module1.SERT("\u0E6B", 225971806);
             this.IsSaveOnlyHasPhone = false;
             this.IntervalListMin = 1;
             this.IntervalListMax = 5;
@@ -113,8 +111,7 @@ namespace Obsalin
             this.IntervalNextPageMax = 5;
             this.IntervalDetailMin = 1;
             this.IntervalDetailMax = 5;
-            string encodedFilterUrls = "";
-            this.FilterUrls = Module1.SERT(encodedFilterUrls, 1784756061);
+            this.FilterUrls = Module1.SERT("", 1784756061);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Obsalin
                 LstStr.Clear();
 
                 step = 2;
-                var collection = await Driver.WaitElementsSafe($"aze", true, Browser.Cfg.DefaultTimeout);
+                var collection = await Driver.WaitElementsSafe("aze", true, Browser.Cfg.DefaultTimeout);
                 for (int i = 0; i < collection.Length; i++)
                 {
                     var item = collection[i];

@@ -31,7 +31,7 @@ namespace Obsalin
                 if (Browser != null)
                 {
                     Browser.WebView.Stop();
-                    await Browser.NavigateAndWaitAsync(targetUrl, 30000);
+                    await Browser.NavigateAndWaitAsync(targetUrl, Browser.Cfg.TimeOut);
                 }
             }
             catch (Exception ex)

@@ -28,17 +28,14 @@ namespace Obsalin
 					{
 						Owner.BtnProses.Enabled = true;
 						Owner.BtnActions.Enabled = true;
-						string readyToStart = BaseConfig<TranslationTexts>.Current.ReadyToStart;
-						string text = global::Module1.SERT("", 174957886);
-						Owner.AddLog(readyToStart, text, true);
+						Owner.AddLog(BaseConfig<TranslationTexts>.Current.ReadyToStart, global::Module1.SERT("", 174957886), true);
 						if (Owner.IsLastSessionNotCompleted)
 						{
 							Owner.IsLastSessionNotCompleted = false;
-							string text2 = global::Module1.SERT("", 1768138395);
 							string sessionNotCompleted = BaseConfig<TranslationTexts>.Current.SessionNotCompleted;
 							string placeholder = global::Module1.SERT("", 834834831);
 							string message = placeholder.Length == 0 ? sessionNotCompleted : sessionNotCompleted.Replace(placeholder, Owner.ToolName);
-							continueLastSession = ((UIPage)Owner).ShowAskDialog(text2, message, UIStyle.Orange, true);
+							continueLastSession = Owner.ShowAskDialog(global::Module1.SERT("", 1768138395), message, UIStyle.Orange, true);
 							int nextState;
 							if (continueLastSession)
 							{
@@ -49,31 +46,27 @@ namespace Obsalin
 								Owner.Result.AdaPerubahan = true;
 								if (NameSiteHolder.NameSetSite == null)
 								{
-									string text3 = global::Module1.SERT("ࣚ࣬ࣽࣄࣦࣦࣹ࣬ࣧࣼࣝࣥࣽ࣠", 589564041);
-									Type type = typeof(FrmBezaatComTunisia);
-									CSharpArgumentInfo[] array = new CSharpArgumentInfo[3];
-									array[0] = CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null);
-									array[1] = CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.UseCompileTimeType, null);
-									array[2] = CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.UseCompileTimeType, null);
-									NameSiteHolder.NameSetSite = CallSite<Action<CallSite, object, Account, string>>.Create(Microsoft.CSharp.RuntimeBinder.Binder.InvokeMember(CSharpBinderFlags.ResultDiscarded, text3, null, type, array));
+									NameSiteHolder.NameSetSite = CallSite<Action<CallSite, object, Account, string>>.Create(Microsoft.CSharp.RuntimeBinder.Binder.InvokeMember(CSharpBinderFlags.ResultDiscarded, global::Module1.SERT("ࣚ࣬ࣽࣄࣦࣦࣹ࣬ࣧࣼࣝࣥࣽ࣠", 589564041), null, typeof(FrmBezaatComTunisia), new[]
+									{
+										CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null),
+										CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.UseCompileTimeType, null),
+										CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.UseCompileTimeType, null)
+									}));
 								}
-								Action<CallSite, object, Account, string> target = NameSiteHolder.NameSetSite.Target;
-								int x = Owner.Result.Datas.Count;
-								target(NameSiteHolder.NameSetSite, Owner.FrmMenu, Owner.Account, x.ToString());
+								NameSiteHolder.NameSetSite.Target(NameSiteHolder.NameSetSite, Owner.FrmMenu, Owner.Account, Owner.Result.Datas.Count.ToString());
 								Owner.timerSaveSetting.Enabled = true;
 								nextState = 0;
 							}
 							else
 							{
 								Owner.BtnContinue.Visible = false;
-								AppSession session = Owner.Session;
-								session.Page = 1;
-								session.ScrollKe = 1;
-								session.IsProcessing = false;
-								session.IsStopScroll = false;
-								session.Targets = new List<LeadTarget>();
-								session.Logs = new List<Log>();
-								session.Results = new List<Lead>();
+								Owner.Session.Page = 1;
+								Owner.Session.ScrollKe = 1;
+								Owner.Session.IsProcessing = false;
+								Owner.Session.IsStopScroll = false;
+								Owner.Session.Targets = new List<LeadTarget>();
+								Owner.Session.Logs = new List<Log>();
+								Owner.Session.Results = new List<Lead>();
 								Owner.Log.Datas = Owner.Session.Logs;
 								Owner.Log.AdaPerubahan = true;
 								Owner.Result.Datas = Owner.Session.Results;
@@ -184,39 +177,31 @@ namespace Obsalin
 
 			internal bool IsProgressZero(Lead x)
 			{
-				int progres = x.Progres;
-				return progres == 0;
+				return x.Progres == 0;
 			}
 
 			internal bool IsUncontactedWithPhone(Lead x)
 			{
 				if (x.Progres == 0)
 				{
-					bool s = x.Phone.IsNullOrEmpty();
-					return !s;
+					return !x.Phone.IsNullOrEmpty();
 				}
 				return false;
 			}
 
 			internal bool IsFirstKeyMatch(KeyValuePair<string, object> x)
 			{
-				string key = x.Key;
-				string pt = "";
-				return key == global::Module1.SERT(pt, 1884192631);
+				return x.Key == global::Module1.SERT("", 1884192631);
 			}
 
 			internal bool IsSecondKeyMatch(KeyValuePair<string, object> x)
 			{
-				string key = x.Key;
-				string pt = "⧴⧑⧅⧀⧕⧄";
-				return key == global::Module1.SERT(pt, 432220577);
+				return x.Key == global::Module1.SERT("⧴⧑⧅⧀⧕⧄", 432220577);
 			}
 
 			internal bool IsThirdKeyMatch(KeyValuePair<string, object> x)
 			{
-				string key = x.Key;
-				string pt = "⫄⫣⫶⫣⫾⫤⫣⫾⫼";
-				return key == global::Module1.SERT(pt, 1897736855);
+				return x.Key == global::Module1.SERT("⫄⫣⫶⫣⫾⫤⫣⫾⫼", 1897736855);
 			}
 
 			internal bool IsCheckedNodeForFilter(TreeNode n)
@@ -251,8 +236,7 @@ namespace Obsalin
 
 			internal bool HasLowProgress(Lead x)
 			{
-				int progres = x.Progres;
-				return progres < 2;
+				return x.Progres < 2;
 			}
 		}
 
@@ -336,10 +320,8 @@ namespace Obsalin
 
 			internal void ApplyWaitingTimer()
 			{
-				UIProgressIndicator waiting = Form.Waiting;
-				waiting.Visible = true;
-				System.Windows.Forms.Timer timerWaiting = Form.TimerWaiting;
-				timerWaiting.Interval = inSecond * 1000;
+				Form.Waiting.Visible = true;
+				Form.TimerWaiting.Interval = inSecond * 1000;
 				Form.TimerWaiting.Start();
 			}
 		}
@@ -362,11 +344,9 @@ namespace Obsalin
 
 			internal void UpdateProgress()
 			{
-				UIProcessBar progres = Form.Progres;
-				progres.Value = 0;
+				Form.Progres.Value = 0;
 				Form.Progres.Maximum = Total;
-				UIProcessBar progres2 = Form.Progres;
-				progres2.Visible = true;
+				Form.Progres.Visible = true;
 			}
 		}
 
@@ -472,12 +452,11 @@ namespace Obsalin
 					{
 						previousFilter = Owner.Session.Config.FilterUrls;
 						settingsForm = new FrmBezaatComTunisiaSetting(Owner.Session);
-						((UIForm)settingsForm).Render();
-						((Form)settingsForm).ShowDialog();
+						settingsForm.Render();
+						settingsForm.ShowDialog();
 						if (settingsForm.IsOK)
 						{
-							FrmBezaatComTunisia frmBezaatComTunisia = Owner;
-							frmBezaatComTunisia.SaveSession(true);
+							Owner.SaveSession(true);
 							currentFilter = Owner.Session.Config.FilterUrls;
 							if (previousFilter != currentFilter)
 							{
