@@ -48,7 +48,7 @@ namespace Obsalin
             TabLogs.Controls.Add(Log);
             TabResult.Controls.Add(Result);
             Result.OpenUrl += OnResultOpenUrl;
-            Load += FrmMain_Load;
+            Load += FrmBezaatComTunisia_Load;
             timerSaveToDb.Elapsed += OnTimerSaveToDb;
             timerSaveSetting.Elapsed += (s, e) => SaveSession();
             TranslateForm();

@@ -5,7 +5,7 @@ namespace Obsalin
 {
     public partial class FrmBezaatComTunisia : FrmWithCallBack
     {
-        private async void FrmMain_Load(object sender, EventArgs e)
+        private async void FrmBezaatComTunisia_Load(object sender, EventArgs e)
         {
             PageIndex = 1;
             SetupBrowser();
