@@ -300,6 +300,11 @@ namespace Obsalin
         {
             if (disposing && components != null)
                 components.Dispose();
+            if (disposing)
+            {
+                timerSaveSetting.Dispose();
+                timerSaveToDb.Dispose();
+            }
 
             base.Dispose(disposing);
         }

@@ -97,14 +97,6 @@ namespace Obsalin.Tests
 
         public static Form Dialog() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Controls.Find("BtnOK", true).Any());
 
-        // Stop() leaves the page's two save timers running; they are disposed so that a closed page writes nothing into
-        // the next test's folder.
-        public static void Close(FrmBezaatComTunisia page) => Run(() =>
-        {
-            page.Stop();
-            page.Close();
-            page.Get<System.Timers.Timer>("timerSaveSetting").Dispose();
-            page.Get<System.Timers.Timer>("timerSaveToDb").Dispose();
-        });
+        public static void Close(FrmBezaatComTunisia page) => Run(() => { page.Stop(); page.Close(); });
     }
 }
